@@ -352,16 +352,16 @@ namespace KAcTiplaBD
             catch (CommunicationException ex)
             {
                 // Transport failures are reported through the return value and p_txtError instead
-                // of being thrown. The caller gets 0 and the exception text.
+                // of being thrown. The caller gets 1 and the exception text.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

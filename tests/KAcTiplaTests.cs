@@ -220,12 +220,12 @@ namespace KAcTiplaBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_SinServidor_DevuelveCeroYElError()
+        public void ProgramLogin_SinServidor_DevuelveUnoYElError()
         {
             object data_out;
             string error;
             host.Abort();
-            Assert.Equal(0, tipla.ProgramLogin(new object[] { "juan", "clave" }, out data_out, out error));
+            Assert.Equal(1, tipla.ProgramLogin(new object[] { "juan", "clave" }, out data_out, out error));
             Assert.Equal(0, data_out);
             Assert.NotEmpty(error);
         }
