@@ -3,8 +3,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 
 using KactusDiscovery;
-using System.ServiceModel.Description;
-using System.Security.Policy;
 
 
 using KAcTiplaBD.ServiceReference;
