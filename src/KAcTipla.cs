@@ -17,7 +17,7 @@ namespace KAcTiplaBD
     [Guid("97D0CC54-7586-4E09-867F-40E782159439")]
     public interface IKAcTipla
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStServicio);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -49,8 +49,8 @@ namespace KAcTiplaBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_StServidor;
+        string g_StServicio;
 
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -64,19 +64,19 @@ namespace KAcTiplaBD
         {
             // This uses the values stored by the last explicit Set_Appserver call, so
             // Set_Appserver must have been called before any reconnect can work.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_StServidor, g_StServicio);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStServicio)
         {
             // These values are kept so that InicializaServer can recreate the same endpoint later.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_StServidor = pStServidor;
+            g_StServicio = pStServicio;
 
-            com = new ServiceWrapper<IKAcTiplaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKAcTiplaWCF>(pStServidor, pStServicio).Channel;
 
         }
 
