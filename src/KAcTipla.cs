@@ -135,7 +135,7 @@ namespace KAcTiplaBD
 
             //Convertimos el objeto a un arreglo de objeto, para poder enviarlo por el WS
             Object[] array_params;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 array_params = (object[])Params;
             else
             {
@@ -499,8 +499,7 @@ namespace KAcTiplaBD
             try
             {
                 Object[] array_data_in = (object[])pDataIN;
-                int Resultado = com.GenerarRMT(array_data_in);
-                return Resultado;
+                return com.GenerarRMT(array_data_in);
             }
             catch (FaultException ex)
             {
